@@ -26,10 +26,15 @@ public abstract class Play
         Engine.Step();
     }
 
-    // GameScene, through the how-to-play panel and the countdown.
     protected void StartMatch()
     {
         Load("GameScene");
+        PassCountdown();
+    }
+
+    // Both players hold their keys through the how-to-play panel, then the countdown runs out.
+    protected static void PassCountdown()
+    {
         Hold(0.1f, A, LeftArrow);
         Hold(2.2f);
     }
