@@ -21,8 +21,6 @@ namespace UnityEngine
         static bool IsNull(Object o) => (object)o == null || o.destroyed;
         public static bool operator ==(Object a, Object b) => IsNull(a) && IsNull(b) || ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public override bool Equals(object other) => other is Object o && this == o;
-        public override int GetHashCode() => base.GetHashCode();
     }
 
     public class GameObject : Object

@@ -129,10 +129,12 @@ public class GameTests : Play
         var first = Press(A);
         var same = Press(A);
         var other = Press(D);
+        var back = Press(A);
         const float decay = 0.008f;
         Assert.Equal(2 * 0.3f * 1.25f - decay, first.size, 3);
         Assert.Equal(0.3f * 1.25f - decay, same.size, 3);
         Assert.Equal(first.size, other.size, 3);
+        Assert.Equal(first.size, back.size, 3);
         Assert.InRange(same.gauge - other.gauge, 1.49f, 3.01f);
     }
 
