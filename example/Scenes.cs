@@ -2,7 +2,6 @@
 // them (scene files are not written), and sets every [SerializeField] by reflection, as Unity's serializer does.
 // Sprites and clips are blank placeholders named after what they show: the art is missing.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Spine.Unity;
