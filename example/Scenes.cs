@@ -52,8 +52,7 @@ public static class Scenes
 
         Set(menu, "title", Ui("Title", "title").rectTransform, "howToPlay", FadedIn("HowToPlay", "how-to-play"), "quitButton", quit.transform,
             "start", FadedIn("Start", "start-text"), "sceneTransition", transition.gameObject, "target", 40f, "tweenDuration", 0.3f, "fadePanel", fade,
-            "smashScritps", new[] { KeyButton("ButtonA", BindButton.A), KeyButton("ButtonD", BindButton.D),
-                KeyButton("ButtonLeft", BindButton.Left), KeyButton("ButtonRight", BindButton.Right) },
+            "smashScritps", KeyButtons(),
             "arrow", FadedIn("Arrow", "arrow"), "blowHere", FadedIn("BlowHere", "blow-here"), "_audioSource", manager.AddComponent<AudioSource>(),
             "_gameStartSFX", Clip("game-start"), "_girlStartSFX", Clip("girl-start"), "_boyStartSFX", Clip("boy-start"));
         Portrait(menu, 1, "girl");
@@ -75,10 +74,7 @@ public static class Scenes
 
         GameObject timerObj = Make("Timer");
         GameObject buttons = Make("Buttons");
-        KeyButton("ButtonA", BindButton.A, buttons);
-        KeyButton("ButtonD", BindButton.D, buttons);
-        KeyButton("ButtonLeft", BindButton.Left, buttons);
-        KeyButton("ButtonRight", BindButton.Right, buttons);
+        KeyButtons(buttons);
         GameObject[] gauges = { Make("Gauge1"), Make("Gauge2") };
         PlayerController_New girl = Player(1, "girl", KeyCode.A, KeyCode.D, gauges[0]);
         PlayerController_New boy = Player(2, "boy", KeyCode.LeftArrow, KeyCode.RightArrow, gauges[1]);
@@ -146,7 +142,11 @@ public static class Scenes
             $"imagePlayer{player}Ready", Art(who + "-ready"), $"animationPlayer{player}", idle);
     }
 
-    static ButtonSmasher KeyButton(string name, BindButton key, GameObject parent = null)
+    // The four key buttons, for A, D, Left and Right.
+    static ButtonSmasher[] KeyButtons(GameObject parent = null) => new[] { KeyButton("ButtonA", BindButton.A, parent),
+        KeyButton("ButtonD", BindButton.D, parent), KeyButton("ButtonLeft", BindButton.Left, parent), KeyButton("ButtonRight", BindButton.Right, parent) };
+
+    static ButtonSmasher KeyButton(string name, BindButton key, GameObject parent)
     {
         Image image = Ui(name, $"key-{key}-up", parent);
         TextMeshProUGUI label = Make(name + "Label", image.gameObject).AddComponent<TextMeshProUGUI>();
