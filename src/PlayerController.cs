@@ -151,8 +151,8 @@ public class PlayerController : MonoBehaviour
             // =====================================
             //  BUBBLE SIZE DECREASE OVER TIME
             // =====================================
-            player1Size_Value = player1Size_Value > 0 ? player1Size_Value - bubbleDecayRate : 0f;
-            player2Size_Value = player2Size_Value > 0 ? player2Size_Value - bubbleDecayRate : 0f;
+            player1Size_Value = player1Size_Value > 0 ? player1Size_Value - bubbleDecayRate * Time.deltaTime * 60 : 0f;
+            player2Size_Value = player2Size_Value > 0 ? player2Size_Value - bubbleDecayRate * Time.deltaTime * 60 : 0f;
 
             player1Bubble_GameObject.transform.localScale = new Vector3(player1Size_Value * 0.3f, player1Size_Value * 0.3f, player1Size_Value * 0.3f);
             player2Bubble_GameObject.transform.localScale = new Vector3(player2Size_Value * 0.3f, player2Size_Value * 0.3f, player2Size_Value * 0.3f);
@@ -160,8 +160,8 @@ public class PlayerController : MonoBehaviour
             // =====================================
             //  GAUGE DECAY MODIFIERS
             // =====================================
-            player1GaugeDecayModifier = Mathf.Clamp(player1GaugeDecayModifier += 0.01f, 0f, 3f);
-            player2GaugeDecayModifier = Mathf.Clamp(player2GaugeDecayModifier += 0.01f, 0f, 3f);
+            player1GaugeDecayModifier = Mathf.Clamp(player1GaugeDecayModifier += 0.01f * Time.deltaTime * 60, 0f, 3f);
+            player2GaugeDecayModifier = Mathf.Clamp(player2GaugeDecayModifier += 0.01f * Time.deltaTime * 60, 0f, 3f);
 
         }
     }
@@ -174,19 +174,19 @@ public class PlayerController : MonoBehaviour
         if (player1Gauge_Value > 0 && player1Gauge_Value < 33)
         {
             player1Gauge_PlusValue = 2f;
-            player1Gauge_Value -= gaugeDecayRate * player1GaugeDecayModifier;
+            player1Gauge_Value -= gaugeDecayRate * player1GaugeDecayModifier * Time.deltaTime * 60;
             player1Gauge_State = GaugeState.Low;
         }
         else if (player1Gauge_Value >= 33 && player1Gauge_Value < 85)
         {
             player1Gauge_PlusValue = 2f + Random.Range(0f, 1);
-            player1Gauge_Value -= gaugeDecayRate * 1.2f * player1GaugeDecayModifier;
+            player1Gauge_Value -= gaugeDecayRate * 1.2f * player1GaugeDecayModifier * Time.deltaTime * 60;
             player1Gauge_State = GaugeState.Medium;
         }
         else if (player1Gauge_Value >= 85 && player1Gauge_Value < 100)
         {
             player1Gauge_PlusValue = 2f + Random.Range(0f, 1.5f);
-            player1Gauge_Value -= gaugeDecayRate * 1.5f * player1GaugeDecayModifier;
+            player1Gauge_Value -= gaugeDecayRate * 1.5f * player1GaugeDecayModifier * Time.deltaTime * 60;
             player1Gauge_State = GaugeState.High;
         }
         else if (player1Gauge_Value >= 100)
@@ -205,19 +205,19 @@ public class PlayerController : MonoBehaviour
         if (player2Gauge_Value > 0 && player2Gauge_Value < 33)
         {
             player2Gauge_PlusValue = 2f;
-            player2Gauge_Value -= gaugeDecayRate * player2GaugeDecayModifier;
+            player2Gauge_Value -= gaugeDecayRate * player2GaugeDecayModifier * Time.deltaTime * 60;
             player2Gauge_State = GaugeState.Low;
         }
         else if (player2Gauge_Value >= 33 && player2Gauge_Value < 85)
         {
             player2Gauge_PlusValue = 2f + Random.Range(0f, 1);
-            player2Gauge_Value -= gaugeDecayRate * 1.2f * player2GaugeDecayModifier;
+            player2Gauge_Value -= gaugeDecayRate * 1.2f * player2GaugeDecayModifier * Time.deltaTime * 60;
             player2Gauge_State = GaugeState.Medium;
         }
         else if (player2Gauge_Value >= 85 && player2Gauge_Value < 100)
         {
             player2Gauge_PlusValue = 2f + Random.Range(0f, 1.5f);
-            player2Gauge_Value -= gaugeDecayRate * 1.5f * player2GaugeDecayModifier;
+            player2Gauge_Value -= gaugeDecayRate * 1.5f * player2GaugeDecayModifier * Time.deltaTime * 60;
             player2Gauge_State = GaugeState.High;
         }
         else if (player2Gauge_Value >= 100)

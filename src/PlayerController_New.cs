@@ -183,16 +183,16 @@ public class PlayerController_New : MonoBehaviour
             // =====================================
             //  BUBBLE SIZE DECREASE OVER TIME
             // =====================================
-            playerSize_Value = playerSize_Value > 0 ? playerSize_Value - bubbleDecayRate : 0f;
+            playerSize_Value = playerSize_Value > 0 ? playerSize_Value - bubbleDecayRate * Time.deltaTime * 60 : 0f;
             playerBubble_GameObject.transform.localScale = new Vector3(playerSize_Value * 0.3f, playerSize_Value * 0.3f, playerSize_Value * 0.3f);
 
             if (playerGaugeDecayModifier < 3)
             {
-                playerGaugeDecayModifier = Mathf.Clamp(playerGaugeDecayModifier += 0.02f, 1f, 5f);
+                playerGaugeDecayModifier = Mathf.Clamp(playerGaugeDecayModifier += 0.02f * Time.deltaTime * 60, 1f, 5f);
                 return;
             }
             else if (playerGaugeDecayModifier >= 3)
-                playerGaugeDecayModifier = Mathf.Clamp(playerGaugeDecayModifier += 0.01f, 1f, 5f);
+                playerGaugeDecayModifier = Mathf.Clamp(playerGaugeDecayModifier += 0.01f * Time.deltaTime * 60, 1f, 5f);
 
             
         }
@@ -265,19 +265,19 @@ public class PlayerController_New : MonoBehaviour
             if (playerGauge_Value > 0 && playerGauge_Value < 33)
             {
                 playerGauge_PlusValue = 1.5f;
-                playerGauge_Value -= gaugeDecayRate * playerGaugeDecayModifier;
+                playerGauge_Value -= gaugeDecayRate * playerGaugeDecayModifier * Time.deltaTime * 60;
                 playerGauge_State = GaugeState.Low;
             }
             else if (playerGauge_Value >= 33 && playerGauge_Value < 67)
             {
                 playerGauge_PlusValue = 1.5f + Random.Range(0f, 1);
-                playerGauge_Value -= gaugeDecayRate * 1.1f * playerGaugeDecayModifier;
+                playerGauge_Value -= gaugeDecayRate * 1.1f * playerGaugeDecayModifier * Time.deltaTime * 60;
                 playerGauge_State = GaugeState.Medium;
             }
             else if (playerGauge_Value >= 67 && playerGauge_Value <= 100)
             {
                 playerGauge_PlusValue = 1.5f + Random.Range(0f, 1.5f);
-                playerGauge_Value -= gaugeDecayRate * 1.25f * playerGaugeDecayModifier;
+                playerGauge_Value -= gaugeDecayRate * 1.25f * playerGaugeDecayModifier * Time.deltaTime * 60;
                 playerGauge_State = GaugeState.High;
             }
             else if (playerGauge_Value > 100)
@@ -360,7 +360,7 @@ public class PlayerController_New : MonoBehaviour
         {
             case GaugeState.Exhausted:
                 playerBubbleIncreaseRate = 0.12f;
-                playerExhaustion -= 0.025f;
+                playerExhaustion -= 0.025f * Time.deltaTime * 60;
                 if (playerExhaustion <= 0)
                 {
                     _audioSource.PlayOneShot(_characterSighSFX);
