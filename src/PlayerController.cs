@@ -37,7 +37,7 @@ public class PlayerController : MonoBehaviour
     // ==================================================
     //  GAUGE DECAY VALUES
     // --------------------------------------------------
-    [SerializeField] float gaugeDecayRate = -0.04f;
+    [SerializeField] float gaugeDecayRate = 0.04f;
     [SerializeField] float player1GaugeDecayModifier;
     [SerializeField] float player2GaugeDecayModifier;
 
@@ -49,7 +49,7 @@ public class PlayerController : MonoBehaviour
     // --------------------------------------------------
     [SerializeField] float player1BubbleIncreaseRate = 0.1f;
     [SerializeField] float player2BubbleIncreaseRate = 0.1f;
-    [SerializeField] float bubbleDecayRate = -0.002f;
+    [SerializeField] float bubbleDecayRate = 0.002f;
 
     [SerializeField] int player1NextButton;
     [SerializeField] int player2NextButton;
@@ -125,7 +125,7 @@ public class PlayerController : MonoBehaviour
                 {
                     player2Gauge_Value += player2NextButton == -1 || player2NextButton == 0 ? 0 : player2Gauge_PlusValue * Random.Range(2f, 3f);
                     player2Size_Value += player2NextButton == -1 || player2NextButton == 0 ? player2BubbleIncreaseRate * 2 : player2BubbleIncreaseRate;
-                    player2Size_Value = Mathf.Clamp(player2Size_Value, 0, 100);
+                    player2Size_Value = Mathf.Clamp(player2Size_Value, 0, 3);
                     player2NextButton = 1;
 
                 }
@@ -133,7 +133,7 @@ public class PlayerController : MonoBehaviour
                 {
                     player2Gauge_Value += player2NextButton == 1 || player2NextButton == 0 ? 0 : player2Gauge_PlusValue * Random.Range(2f, 3f);
                     player2Size_Value += player2NextButton == 1 || player2NextButton == 0 ? player2BubbleIncreaseRate * 2 : player2BubbleIncreaseRate;
-                    player2Size_Value = Mathf.Clamp(player2Size_Value, 0, 100);
+                    player2Size_Value = Mathf.Clamp(player2Size_Value, 0, 3);
                     player2NextButton = -1;
                 }
 

@@ -296,15 +296,23 @@ public class GameTests : Play
     }
 
     [Fact]
-    public void TheEarlierPlayerControllerPopsABubbleWhoseGaugeIsAt100AndEndsTheGame()
+    public void TheEarlierPlayerControllerShrinksIdleBubblesAndGaugesClampsBothBubblesAtTheSameSizeAndPopsAGaugeAt100()
     {
         Engine.Reset();
         Engine.Report = heard.Add;
         GameObject players = new GameObject("Players");
-        PlayerController controller = Scenes.Set(players.AddComponent<PlayerController>(), "player1Gauge_Value", 100f,
+        PlayerController controller = Scenes.Set(players.AddComponent<PlayerController>(), "player1Gauge_Value", 10f,
+            "player1Size_Value", 2f, "player2Size_Value", 2.9f, "player2_KeyCode_1", LeftArrow, "player2_KeyCode_2", RightArrow,
             "player1Gauge_GameObject", new GameObject("Gauge1"), "player1GaugeHandBar_GameObject", new GameObject("Hand1"),
             "player2GaugeHandBar_GameObject", new GameObject("Hand2"), "player1Bubble_GameObject", new GameObject("Bubble1"),
             "player2Bubble_GameObject", new GameObject("Bubble2"), "_audioSource", players.AddComponent<AudioSource>(), "_bubblePop", new AudioClip { name = "bubble-pop" });
+        Hold(1);
+        Assert.True(Field<float>(controller, "player1Gauge_Value") < 10);
+        Assert.True(Field<float>(controller, "player1Size_Value") < 2);
+        Press(2, [LeftArrow], [RightArrow]);
+        Assert.True(Field<float>(controller, "player2Size_Value") <= 3);
+
+        Scenes.Set(controller, "player1Gauge_Value", 100f);
         Engine.Step();
         Assert.Equal(new[] { "play bubble-pop" }, heard);
         Assert.Equal(new[] { "Players", "Hand1", "Hand2", "Bubble2" }, Engine.Objects.Select(o => o.name));
