@@ -110,8 +110,8 @@ public class MainMenuManager : MonoBehaviour
     {
         Sequence sequence = DOTween.Sequence();
         readyScene = false;
-        title.transform.localScale = Vector3.zero;
-        quitButton.transform.localScale = Vector3.zero;
+        title.localScale = Vector3.zero;
+        quitButton.localScale = Vector3.zero;
 
         sequence.Append(title.DOScale(Vector3.one, tweenDuration));
         sequence.Append(start.DOAnchorPosY(start.anchoredPosition.y - 25 , tweenDuration + 0.5f));

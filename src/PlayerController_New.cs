@@ -92,7 +92,7 @@ public class PlayerController_New : MonoBehaviour
 
     private void Start() 
     {
-        opponentSizeValue = opponent.GetComponent<PlayerController_New>().playerSize_Value;
+        opponentSizeValue = opponent.playerSize_Value;
         exhaustedBubble.SetActive(false);
         winBubble.SetActive(false);
         loseBubble.SetActive(false);
@@ -120,7 +120,7 @@ public class PlayerController_New : MonoBehaviour
 
             HandleState(playerGauge_State, playerGauge_SprRndr, playerGauge_GameObject);
 
-            opponentSizeValue = opponent.GetComponent<PlayerController_New>().playerSize_Value;
+            opponentSizeValue = opponent.playerSize_Value;
 
             // =============================
             //  PLAYER CONTROLS
@@ -143,9 +143,9 @@ public class PlayerController_New : MonoBehaviour
 
                 if (playerSize_Value + opponentSizeValue > 24f)
                 {
-                    opponent.GetComponent<PlayerController_New>().playerSize_Value -= opponentBubbleDecreaseRate;
-                    opponent.GetComponent<PlayerController_New>().playerGauge_Value -= gaugeDecayRate * 0.25f;
-                    opponent.GetComponent<PlayerController_New>().playerGaugeDecayModifier += 0.3f;
+                    opponent.playerSize_Value -= opponentBubbleDecreaseRate;
+                    opponent.playerGauge_Value -= gaugeDecayRate * 0.25f;
+                    opponent.playerGaugeDecayModifier += 0.3f;
                     bubbleIncreaseRate *= 0.5f;
                 }
                 
@@ -204,7 +204,7 @@ public class PlayerController_New : MonoBehaviour
     // ========================================================================
     private void HandleGaugeValue_Player()
     {
-        if (opponent.GetComponent<PlayerController_New>().playerGauge_State == GaugeState.Pop)
+        if (opponent.playerGauge_State == GaugeState.Pop)
         {
             playerGauge_State = GaugeState.Lose;
             return;
@@ -233,7 +233,7 @@ public class PlayerController_New : MonoBehaviour
                 StartCoroutine(UIManager.Instance.ResultPanel(2));
             }
         }
-        else if (playerSize_Value >= 16f && playerSize_Value > opponent.GetComponent<PlayerController_New>().playerSize_Value)
+        else if (playerSize_Value >= 16f && playerSize_Value > opponent.playerSize_Value)
         {
             if (!hasGiggled)
             {

@@ -69,7 +69,7 @@ public class TimerManager : MonoBehaviour
             }
         }
 
-        if (player1.GetComponent<PlayerController_New>().playerSize_Value >= player2.GetComponent<PlayerController_New>().playerSize_Value)
+        if (player1.playerSize_Value >= player2.playerSize_Value)
         {
             StartCoroutine(UIManager.Instance.ResultPanel(1));
         }

@@ -181,7 +181,7 @@ public class UIManager : MonoBehaviour
     {
         yield return new WaitForSeconds(2f);
         Invoke("PauseGame", 0.2f);
-        resultPanelTween.transform.localScale = new Vector3(10, 10, 10);
+        resultPanelTween.localScale = new Vector3(10, 10, 10);
         buttonsObj.SetActive(false);
         timerObj.SetActive(false);
         BGMManager.Instance.StopBGM();
@@ -246,7 +246,7 @@ public class UIManager : MonoBehaviour
     {
         int index = 0;
         obj.SetActive(true);
-        obj.GetComponent<Transform>().position = pos.position;
+        obj.transform.position = pos.position;
         while(index < pop.Length)
         {
             obj.GetComponent<SpriteRenderer>().sprite = pop[index];
