@@ -57,7 +57,7 @@ public class MainMenuManager : MonoBehaviour
     private void Awake()
     {
         CanvasGroup howToPlayCanvasGroup = howToPlay.GetComponent<CanvasGroup>();
-        CanvasGroup quitButtonCleanCanvasGroup = quitButton.GetComponent<CanvasGroup>();
+        CanvasGroup quitButtonCanvasGroup = quitButton.GetComponent<CanvasGroup>();
         CanvasGroup startCanvasGroup = start.GetComponent<CanvasGroup>();
 
         sceneTransition.SetActive(false);
@@ -72,9 +72,9 @@ public class MainMenuManager : MonoBehaviour
             startCanvasGroup.alpha = 0;
         }
         
-        if(quitButtonCleanCanvasGroup != null)
+        if(quitButtonCanvasGroup != null)
         {
-            quitButtonCleanCanvasGroup.alpha = 0;
+            quitButtonCanvasGroup.alpha = 0;
         }    
 
         arrow.GetComponent<CanvasGroup>().alpha = 0;

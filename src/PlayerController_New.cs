@@ -177,8 +177,8 @@ public class PlayerController_New : MonoBehaviour
             // =====================================
             //  GAUGE MOVE VALUE FOR PLAYER 1 AND 2
             // =====================================
-            var _howRotate = Quaternion.Euler(0,0, 205 - playerGauge_Value * 1.25f);
-            playerGaugeHandBar_GameObject.transform.localRotation = Quaternion.Lerp(playerGaugeHandBar_GameObject.transform.localRotation, _howRotate, Time.deltaTime * 5);
+            var targetRotation = Quaternion.Euler(0,0, 205 - playerGauge_Value * 1.25f);
+            playerGaugeHandBar_GameObject.transform.localRotation = Quaternion.Lerp(playerGaugeHandBar_GameObject.transform.localRotation, targetRotation, Time.deltaTime * 5);
 
             // =====================================
             //  BUBBLE SIZE DECREASE OVER TIME

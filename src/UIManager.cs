@@ -101,10 +101,10 @@ public class UIManager : MonoBehaviour
 
     public void InitiateMenuScene()
     {
-        StartCoroutine(StartGameSceneCoroutine());
+        StartCoroutine(StartMenuSceneCoroutine());
     }
 
-    private IEnumerator StartGameSceneCoroutine()
+    private IEnumerator StartMenuSceneCoroutine()
     {
         fadePanel.DOFade(1, 1.0f);
         yield return new WaitForSeconds(1.0f);
