@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Spine.Unity;
@@ -39,7 +40,7 @@ public class GameTests : Play
         Assert.False(Player(1).enabled);
         List<string> texts = new List<string>();
         List<float> scales = new List<float>();
-        for (int frame = 0; frame < 2.1f * 60; frame++)
+        for (int frame = 0; frame < Math.Round(2.1f / Engine.FrameTime); frame++)
         {
             Engine.Step(A);
             texts.Add(Find("CountDownText").GetComponent<TextMeshProUGUI>().text);

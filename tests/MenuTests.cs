@@ -50,7 +50,7 @@ public class MenuTests : Play
         Engine.Step();
         Assert.Equal("girl-idle", Sprite("Player1"));
         HashSet<string> seen = new HashSet<string>();
-        for (int frame = 0; frame < 7 * 60; frame++)
+        for (int frame = 0; frame < Math.Round(7 / Engine.FrameTime); frame++)
         {
             Engine.Step();
             seen.Add(Sprite("Player1"));
